@@ -101,6 +101,31 @@ namespace identity_auth_windows.Services
         }
 
         /// <summary>
+        /// One SystemCardReader per reader that the library reports, in its index order.
+        /// </summary>
+        private List<SystemCardReader> GetConnectedCardReaders()
+        {
+            var numHandler = Marshal.GetDelegateForFunctionPointer<GetReaderNum>(
+                GetProcAddress(Handle, "GetReaderNum"));
+            var nameHandler = Marshal.GetDelegateForFunctionPointer<GetReaderName>(
+                GetProcAddress(Handle, "GetReaderName"));
+            var supervisedHandler = Marshal.GetDelegateForFunctionPointer<IsReaderSupervised>(
+                GetProcAddress(Handle, "IsReaderSupervised"));
+
+            var readers = new List<SystemCardReader>();
+            var count = numHandler(out SystemError);
+            for (var i = 0; i < count; i++)
+            {
+                // The name comes back as a pointer to UTF-16 text.
+                var reader = new SystemCardReader(i, Marshal.PtrToStringUni(nameHandler(i, out SystemError)));
+                reader.supervised = supervisedHandler(i, out SystemError);
+                readers.Add(reader);
+            }
+
+            return readers;
+        }
+
+        /// <summary>
         /// Reads the basic personal data with the PIN. Returns null if either native call fails.
         /// Fields that come back empty stay unset, so birthdate then stays DateTime.MinValue.
         /// </summary>

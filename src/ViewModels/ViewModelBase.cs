@@ -2,6 +2,9 @@ using System;
 using System.Runtime.CompilerServices;
 using System.ComponentModel;
 using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Net.Http.Json;
+using System.Text.Json;
 using System.Diagnostics;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Configuration.Json;
@@ -105,6 +108,60 @@ namespace identity_auth_windows.ViewModels
                 : config.GetSection("DevApi:Version").Exists() && config["DevApi:Version"].Length > 0
                     ? config["DevApi:URL"] + "/" + config["DevApi:Version"]
                     : config["DevApi:URL"];
+        }
+
+        //応答の項目名はモデルのとおり、VerifyCardResponseContentDataはフィールドで受け取る
+        private static readonly JsonSerializerOptions jsonOptions = new JsonSerializerOptions { IncludeFields = true };
+
+        /// <summary>
+        /// APIへJSONをPOSTして応答を読み取る。接続できない、または読み取れない場合はnull
+        /// </summary>
+        protected T PostJson<T>(string route, object body, string token = null) where T : class
+        {
+            try
+            {
+                var request = new HttpRequestMessage(HttpMethod.Post, GetApiURL() + route)
+                {
+                    Content = JsonContent.Create(body)
+                };
+                if (token != null)
+                    request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
+                var response = client.Send(request);
+                return response.Content.ReadFromJsonAsync<T>(jsonOptions).GetAwaiter().GetResult();
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// ログインAPIを呼び、成功時は応答をLogoutCommandが消すキーに保存してtrueを返す。
+        /// 失敗時はメッセージをエラー表示に出してfalseを返す
+        /// </summary>
+        protected bool SignIn(string route, object body, string token = null)
+        {
+            var reply = PostJson<Models.LoginResponseContent>(route, body, token);
+            if (reply == null || !reply.success)
+            {
+                ModalErrorMessage = reply?.message ?? "サーバーに接続できません。";
+                ErrorIsVisible = true;
+                return false;
+            }
+
+            UserDetails = reply;
+            Application.Current.Dispatcher.Invoke(() =>
+            {
+                var resources = Application.Current.Resources;
+                resources["Token"] = reply.token;
+                if (reply.user != null) resources["User"] = reply.user;
+                if (reply.personal_account != null) resources["PersonalAccount"] = reply.personal_account;
+                if (reply.corporate_acct != null) resources["CorporateAccount"] = reply.corporate_acct;
+                if (reply.reference != null) resources["ReferenceNumber"] = reply.reference;
+                Application.Current.Properties["LoginType"] = reply.personal_account != null ? "personal"
+                    : reply.corporate_acct != null ? "corporate" : "reference";
+            });
+            return true;
         }
 
         private object _currentViewModel;
