@@ -106,8 +106,10 @@ namespace identity_auth_windows.Tests
         }
 
         [Fact]
-        public void WithNoCardNoReaderIsPicked()
+        public void WithNoLibraryOrNoCardNothingIsConnected()
         {
+            Assert.Null(new eKYCLibraryService("no-such-library", IntPtr.Zero).Handle);
+
             var aside = _card.CardFile + ".aside";
             File.Move(_card.CardFile, aside);
             try
