@@ -86,6 +86,16 @@ static int pin_matches(const struct card *card, const uint16_t *pin)
     return strcmp(narrow, card->pin) == 0;
 }
 
+/* Reads the card in the reader and checks its PIN, setting the status words as a card answers. */
+static int open_card(int index, const uint16_t *pin, struct card *card, int *sw1, int *sw2)
+{
+    if (index != CARD_READER || !read_card(card)) return 1;
+    int matches = pin_matches(card, pin);
+    *sw1 = matches ? 0x90 : 0x63;
+    *sw2 = matches ? 0x00 : 0xC0;
+    return matches ? 0 : 1;
+}
+
 static size_t put_field(uint8_t *block, size_t at, int tag, const void *value, size_t len)
 {
     block[at] = (uint8_t)tag;
@@ -189,18 +199,11 @@ int GetBasicPersonalInfoSrcData(int index, const uint16_t *pin, int *out_size, u
 {
     static struct card card;
     static uint8_t block[4 * (MAX_FIELD + 3)];
-    if (index != CARD_READER || !read_card(&card)) return 1;
-    if (!pin_matches(&card, pin)) {
-        *sw1 = 0x63;
-        *sw2 = 0xC0;
-        return 1;
-    }
+    if (open_card(index, pin, &card, sw1, sw2) != 0) return 1;
     size_t at = put_field(block, 0, TAG_NAME, card.name, strlen(card.name));
     at = put_field(block, at, TAG_BIRTHDATE, card.birthdate, strlen(card.birthdate));
     at = put_field(block, at, TAG_GENDER, card.gender, strlen(card.gender));
     at = put_field(block, at, TAG_ADDRESS, card.address, strlen(card.address));
-    *sw1 = 0x90;
-    *sw2 = 0x00;
     return hand_out(block, (int)at, out_size, out);
 }
 
@@ -264,18 +267,11 @@ int GetSignedResultSrcData(int index, const uint16_t *tbs, const uint16_t *pin, 
     static uint8_t block[16384];
     static char tbs_text[MAX_FIELD];
     size_t block_len = 0;
-    if (index != CARD_READER || !read_card(&card)) return 1;
-    if (!pin_matches(&card, pin)) {
-        *sw1 = 0x63;
-        *sw2 = 0xC0;
-        return 1;
-    }
+    if (open_card(index, pin, &card, sw1, sw2) != 0) return 1;
     long n = convert("UTF-8", "UTF-16LE", (const char *)tbs, utf16_length(tbs) * 2, tbs_text, sizeof tbs_text - 1);
     if (n < 0) return 1;
     tbs_text[n] = 0;
     if (sign(&card, tbs_text, block, &block_len) != 0) return 1;
-    *sw1 = 0x90;
-    *sw2 = 0x00;
     return hand_out(block, (int)block_len, out_size, out);
 }
 
