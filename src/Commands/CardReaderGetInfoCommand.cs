@@ -52,10 +52,12 @@ namespace identity_auth_windows.Commands
                 }
                 catch (Exception)
                 {
-                    // Any exception only resets the cursor and the busy flag, so the user stays on
-                    // this screen without an error message.
+                    // Any exception resets the cursor and the busy flag and shows an error overlay
+                    // over this screen.
                     Application.Current!.Dispatcher.Invoke(() => {Mouse.OverrideCursor = null ;});
                     _viewModel.ModalTaskRunning = false;
+                    _viewModel.ModalErrorMessage = "ICカードを読み取れません。";
+                    _viewModel.ErrorIsVisible = true;
                 }
             });
         }

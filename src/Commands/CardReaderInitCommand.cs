@@ -35,11 +35,12 @@ namespace identity_auth_windows.Commands
             {
                 _viewModel.TaskRunning = true;
                 Application.Current!.Dispatcher.Invoke(() => {Mouse.OverrideCursor = Cursors.Wait;});
+                eKYCLibraryService ekyc = null;
                 try
                 {
                     // Each run loads the library again, and this instance is passed on to
-                    // CardReaderViewModel.
-                    var ekyc = new eKYCLibraryService(_libName, windowHandle);
+                    // CardReaderViewModel; a run that connects no reader closes it.
+                    ekyc = new eKYCLibraryService(_libName, windowHandle);
                     var functionResult = true;
                     if (ekyc.Handle != null)
                     {
@@ -49,7 +50,10 @@ namespace identity_auth_windows.Commands
                             new NavigationService<CardReaderViewModel>(_navigationStore,
                                 () => new CardReaderViewModel(_navigationStore, ekyc)).Navigate();
                         else
+                        {
+                            ekyc.Close();
                             functionResult = false;
+                        }
                     }
                     else
                     {
@@ -68,6 +72,7 @@ namespace identity_auth_windows.Commands
                 }
                 catch (Exception)
                 {
+                    ekyc?.Close();
                     Application.Current!.Dispatcher.Invoke(() => {Mouse.OverrideCursor = null ;});
                     _viewModel.TaskRunning = false;
                     _viewModel.ModalIsVisible = true;

@@ -380,8 +380,7 @@ namespace identity_auth_windows.Services
         }
 
         /// <summary>
-        /// Terminates the selected reader and releases the library handle. Nothing happens when no
-        /// reader was selected.
+        /// Terminates the selected reader, if any, and releases the library handle once.
         /// </summary>
         public void Close()
         {
@@ -391,7 +390,10 @@ namespace identity_auth_windows.Services
                     GetProcAddress(Handle, "TermReader"));
                 termHandler(CurrentReader.index);
                 CurrentReader = null;
+            }
 
+            if (Handle != null && !Handle.IsClosed)
+            {
                 Handle.DangerousRelease();
                 Handle.SetHandleAsInvalid();
             }

@@ -27,12 +27,15 @@ namespace identity_auth_windows.ViewModels
 
         public CommandBase ChangeModalVisCommand { get; }
 
+        public CommandBase ChangeErrorVisCommand { get; }
+
         public CommandBase CardReaderGetInfoCommand { get; }
 
         public CardReaderViewModel(NavigationStore navigationStore, eKYCLibraryService lib)
         {
             _lib = lib;
             ChangeModalVisCommand = new ChangeModalVisCommand<CardReaderViewModel>(this);
+            ChangeErrorVisCommand = new ChangeErrorVisCommand<CardReaderViewModel>(this);
             CardReaderGetInfoCommand = new CardReaderGetInfoCommand(navigationStore, this, lib);
             HomeCommand = new HomeCommand(
                 new NavigationService<HomeViewModel>(navigationStore, () => new HomeViewModel(navigationStore)), lib);
