@@ -253,8 +253,8 @@ namespace identity_auth_windows.Services
                     out orgHexOffset, IntPtr.Zero);
                 if (resultCode == 0 && data.Length != 0)
                 {
-                    var base64Str = Encoding.Unicode.GetString(data);
-                    var tmp = base64Str.Where(c => !char.IsControl(c)).ToArray();
+                    var unicodeStr = Encoding.Unicode.GetString(data);
+                    var tmp = unicodeStr.Where(c => !char.IsControl(c)).ToArray();
                     return new string(tmp);
                 }
             }
@@ -315,8 +315,8 @@ namespace identity_auth_windows.Services
                     out orgHexOffset, IntPtr.Zero);
                 if (resultCode == 0 && data.Length != 0)
                 {
-                    var base64Str = Encoding.Unicode.GetString(data);
-                    var tmp = base64Str.Where(c => !char.IsControl(c)).ToArray();
+                    var unicodeStr = Encoding.Unicode.GetString(data);
+                    var tmp = unicodeStr.Where(c => !char.IsControl(c)).ToArray();
                     return new string(tmp);
                 }
             }
