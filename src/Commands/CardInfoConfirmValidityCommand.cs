@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
-using System.Windows.Interop;
 using identity_auth_windows.Services;
 using identity_auth_windows.ViewModels;
 
@@ -25,8 +24,6 @@ namespace identity_auth_windows.Commands
         /// </summary>
         public override void Execute(object parameter)
         {
-            var windowHandle = new WindowInteropHelper(Application.Current.MainWindow!).Handle;
-
             Task.Run(() =>
             {
                 _viewModel.TaskRunning = true;

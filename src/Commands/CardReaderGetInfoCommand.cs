@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-using System.Windows.Interop;
 using System.Threading.Tasks;
 using identity_auth_windows.Stores;
 using identity_auth_windows.ViewModels;
@@ -31,8 +30,6 @@ namespace identity_auth_windows.Commands
         /// </summary>
         public override void Execute(object parameter)
         {
-            var windowHandle = new WindowInteropHelper(Application.Current.MainWindow!).Handle;
-
             Task.Run(() =>
             {
                 _viewModel.ModalTaskRunning = true;
