@@ -18,7 +18,7 @@ namespace identity_auth_windows.Views
             InitializeComponent();
         }
 
-        private void refLoginBtn_Click(object sender, RoutedEventArgs e)
+        private void readCardBtn_Click(object sender, RoutedEventArgs e)
         {
         }
     }
